@@ -14,6 +14,8 @@ namespace LANNOLOR.Solutions.GISManager.Common
         private GeometryType _type;
         private double _length = double.NaN;
         private double _area = double.NaN;
+        private double _geodesicLength = double.NaN;
+        private double _geodesicArea = double.NaN;
         private IRectangle _extent = new Rectangle(double.NaN, double.NaN, double.NaN, double.NaN);
 
         // The following is a list of regular expressions used to parse any supplied Well Known Text geometry representation.
@@ -204,9 +206,6 @@ namespace LANNOLOR.Solutions.GISManager.Common
         #region Public functions
         public double CalculateArea()
         {
-            // The area cache is shared with CalculateGeodesicArea. Whichever of the two runs first
-            // sets the value that both then return, until the binary or text changes and clears
-            // the caches.
             if (double.IsNaN(_area)) // Area has not been calculated yet
             {
                 // An empty geometry leaves the cache at NaN, so callers receive NaN rather than
@@ -239,9 +238,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
 
         public double CalculateGeodesicArea()
         {
-            // This shares the _area cache with CalculateArea, so a cached planar area is returned
-            // here unchanged, and the reverse also holds.
-            if (double.IsNaN(_area)) // Area has not been calculated yet
+            if (double.IsNaN(_geodesicArea)) // Area has not been calculated yet
             {
                 if (!IsEmpty())
                 {
@@ -251,26 +248,24 @@ namespace LANNOLOR.Solutions.GISManager.Common
                         case GeometryType.LineString:
                         case GeometryType.MultiPoint:
                         case GeometryType.MultiLineString:
-                            _area = 0;
+                            _geodesicArea = 0;
                             break;
                         case GeometryType.Polygon:
-                            _area = _CalculateGeodesicArea((WellKnownPolygon)_ToWellKnownGeometry());
+                            _geodesicArea = _CalculateGeodesicArea((WellKnownPolygon)_ToWellKnownGeometry());
                             break;
                         case GeometryType.MultiPolygon:
-                            _area = _CalculateGeodesicArea((WellKnownMultiPolygon)_ToWellKnownGeometry());
+                            _geodesicArea = _CalculateGeodesicArea((WellKnownMultiPolygon)_ToWellKnownGeometry());
                             break;
                         default:
                             throw new NotSupportedException();
                     }
                 }
             }
-            return _area;
+            return _geodesicArea;
         }
 
         public double CalculateLength()
         {
-            // The length cache is shared with CalculateGeodesicLength. A NaN from a geodesic
-            // failure to converge is never cached, so it is recomputed.
             if (double.IsNaN(_length)) // Length has not been calculated yet
             {
                 if (!IsEmpty())
@@ -303,9 +298,8 @@ namespace LANNOLOR.Solutions.GISManager.Common
 
         public double CalculateGeodesicLength()
         {
-            // This shares the _length cache with CalculateLength, so the first of the two to run
-            // decides the value that both report.
-            if (double.IsNaN(_length)) // Length has not been calculated yet
+            // A NaN from a failure to converge is never cached, so it is recomputed.
+            if (double.IsNaN(_geodesicLength)) // Length has not been calculated yet
             {
                 if (!IsEmpty())
                 {
@@ -313,26 +307,26 @@ namespace LANNOLOR.Solutions.GISManager.Common
                     {
                         case GeometryType.Point:
                         case GeometryType.MultiPoint:
-                            _length = 0;
+                            _geodesicLength = 0;
                             break;
                         case GeometryType.LineString:
-                            _length = _CalculateGeodesicLength((WellKnownLineString)_ToWellKnownGeometry());
+                            _geodesicLength = _CalculateGeodesicLength((WellKnownLineString)_ToWellKnownGeometry());
                             break;
                         case GeometryType.MultiLineString:
-                            _length = _CalculateGeodesicLength((WellKnownMultiLineString)_ToWellKnownGeometry());
+                            _geodesicLength = _CalculateGeodesicLength((WellKnownMultiLineString)_ToWellKnownGeometry());
                             break;
                         case GeometryType.Polygon:
-                            _length = _CalculateGeodesicLength((WellKnownPolygon)_ToWellKnownGeometry());
+                            _geodesicLength = _CalculateGeodesicLength((WellKnownPolygon)_ToWellKnownGeometry());
                             break;
                         case GeometryType.MultiPolygon:
-                            _length = _CalculateGeodesicLength((WellKnownMultiPolygon)_ToWellKnownGeometry());
+                            _geodesicLength = _CalculateGeodesicLength((WellKnownMultiPolygon)_ToWellKnownGeometry());
                             break;
                         default:
                             throw new NotSupportedException();
                     }
                 }
             }
-            return _length;
+            return _geodesicLength;
         }
 
         public IRectangle GetExtent()
@@ -891,6 +885,8 @@ namespace LANNOLOR.Solutions.GISManager.Common
         {
             _area = double.NaN;
             _length = double.NaN;
+            _geodesicArea = double.NaN;
+            _geodesicLength = double.NaN;
             _type = GeometryType.Unknown;
             _extent.SetEmpty();
         }
