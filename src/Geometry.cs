@@ -512,7 +512,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
                 _wkb = multiPolygon.ToBinary();
                 return;
             }
-            throw new NotSupportedException(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeText);
+            throw new NotSupportedException(string.Format(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeText, _type));
 
         }
 
@@ -617,7 +617,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
                 case GeometryType.GeometryCollection:
                     return _ExtractWKGeometryCollection(wkb, ref bytePtr, reverseBytes, editable);
                 default:
-                    throw new NotSupportedException(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeBinary);
+                    throw new NotSupportedException(string.Format(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeBinary, (int)type));
             }
         }
 
@@ -848,7 +848,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
                     _type = GeometryType.GeometryCollection;
                     return false;
                 }
-                throw new NotSupportedException(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeText);
+                throw new NotSupportedException(string.Format(GISManager_Common.Error_Geometry_UnsupportedGeometryTypeText, wkt));
             }
             return true;
         }
@@ -985,7 +985,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
                 if ((points[0].X != points[points.Count - 1].X) ||
                     (points[0].Y != points[points.Count - 1].Y))
                 {
-                    throw new ArgumentException(GISManager_Common.Error_Geometry_PolygonNotClosed);
+                    throw new ArgumentException(string.Format(GISManager_Common.Error_Geometry_PolygonNotClosed, points[points.Count - 1], points[0]));
                 }
                 for (int i = 1; i < points.Count; i++)
                 {
@@ -1013,7 +1013,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
                 if ((points[0].X != points[points.Count - 1].X) ||
                     (points[0].Y != points[points.Count - 1].Y))
                 {
-                    throw new ArgumentException(GISManager_Common.Error_Geometry_PolygonNotClosed);
+                    throw new ArgumentException(string.Format(GISManager_Common.Error_Geometry_PolygonNotClosed, points[points.Count - 1], points[0]));
                 }
                 for (int i = 1; i < points.Count; i++)
                 {
