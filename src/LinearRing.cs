@@ -73,14 +73,19 @@ namespace LANNOLOR.Solutions.GISManager.Common
         #region Internal members
 
         /// <summary>
-        /// Byte count of ToBinary output: a 4-byte count plus 16 bytes per point, e.g. 5 points
-        /// give 4 + 80 = 84. This assumes two-coordinate points; points with Z write 24 bytes each.
+        /// Byte count of ToBinary output: a 4-byte count plus each point's own length (16 bytes,
+        /// or 24 with Z), e.g. 5 two-coordinate points give 4 + 80 = 84.
         /// </summary>
         internal int ByteLength
         {
             get
             {
-                return 4 + _points.Count * 16;
+                int length = 4;
+                foreach (Point p in _points)
+                {
+                    length += p.ByteLength;
+                }
+                return length;
             }
         }
 

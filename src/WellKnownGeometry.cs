@@ -196,8 +196,13 @@ namespace LANNOLOR.Solutions.GISManager.Common
         {
             get
             {
-                // 1 byte (byte order) + 4 bytes (type) + 4 bytes (point count) + 16 bytes per point
-                return 9 + _points.Count * 16;
+                // 1 byte (byte order) + 4 bytes (type) + 4 bytes (point count) + each point's length
+                int length = 9;
+                foreach (Point p in _points)
+                {
+                    length += p.ByteLength;
+                }
+                return length;
             }
         }
 

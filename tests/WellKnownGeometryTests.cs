@@ -27,6 +27,12 @@ namespace LANNOLOR.Solutions.GISManager.Common.Tests
             Assert.Equal("MULTILINESTRING ((0 0,3 4),EMPTY)", multiLine.ToString());
             Assert.Equal(5, multiLine.ToGeometry().CalculateLength());
 
+            var zPoints = new List<Point> { new Point(0, 0, 1), new Point(1, 0, 1), new Point(1, 1, 1), new Point(0, 0, 1) };
+            var zPolygon = new WellKnownPolygon(new LinearRing(zPoints));
+            Assert.Equal(zPolygon.ByteLength, zPolygon.ToBinary().Length);
+            var zLine = new WellKnownLineString(zPoints);
+            Assert.Equal(zLine.ByteLength, zLine.ToBinary().Length);
+
             var multiPoint = new WellKnownMultiPoint(new List<WellKnownPoint> { new WellKnownPoint(1, 2), new WellKnownPoint(new Point(3, 4)) });
             Assert.Equal("MULTIPOINT ((1 2),(3 4))", multiPoint.ToString());
             Assert.Equal(multiPoint.ByteLength, multiPoint.ToBinary().Length);
