@@ -1159,7 +1159,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
 
             double lambda = L;                                    // Correction of lambda
 
-            double twoPi = 2 * Math.PI;
+            double previousLambda = 2 * Math.PI;
 
             double sinSigma = 0;
             double cosSigma = 0;
@@ -1170,10 +1170,9 @@ namespace LANNOLOR.Solutions.GISManager.Common
             // Iterative solution (should normally converge within 4-5 iterations)
             const double desiredAccuracy = 1e-12;
             int maximumIterations = 20;
-            // The loop variable named twoPi holds the previous lambda after the first pass; the
-            // loop stops once lambda changes by no more than 1e-12 between passes. Its starting
-            // value of 2π only ensures that the first pass runs.
-            while ((Math.Abs(lambda - twoPi) > desiredAccuracy) && (--maximumIterations > 0))
+            // The loop stops once lambda changes by no more than 1e-12 between passes. The
+            // starting value of 2π for previousLambda only ensures that the first pass runs.
+            while ((Math.Abs(lambda - previousLambda) > desiredAccuracy) && (--maximumIterations > 0))
             {
                 double sinLambda = Math.Sin(lambda);
                 double cosLambda = Math.Cos(lambda);
@@ -1192,10 +1191,10 @@ namespace LANNOLOR.Solutions.GISManager.Common
                 // This divides by cos²α, which is zero for two points on the equator. The quotient
                 // then becomes infinite or NaN.
                 cos2SigmaM = cosSigma - 2 * sinU0 * sinU1 / cosSquaredAlpha;
-                double cc = flattening / 16 * cosSquaredAlpha * (4 + flattening * (4 - 3 * cosSquaredAlpha));
-                twoPi = lambda;
-                lambda = L + (1 - cc) * flattening *
-                    Math.Sin(alpha) * (sigma + cc * sinSigma * (cos2SigmaM + cc * cosSigma * (-1 + 2 * cos2SigmaM * cos2SigmaM)));
+                double C = flattening / 16 * cosSquaredAlpha * (4 + flattening * (4 - 3 * cosSquaredAlpha));
+                previousLambda = lambda;
+                lambda = L + (1 - C) * flattening *
+                    Math.Sin(alpha) * (sigma + C * sinSigma * (cos2SigmaM + C * cosSigma * (-1 + 2 * cos2SigmaM * cos2SigmaM)));
             }
 
             // The pre-decrement means at most 19 passes run, and the counter is 0 only when the
@@ -1207,18 +1206,16 @@ namespace LANNOLOR.Solutions.GISManager.Common
             }
 
             // This is u² = cos²α·(a²−b²)/b². For the WGS84 axes, (a²−b²)/b² is about 0.00674, so
-            // aa stays below that value.
-            double aa = cosSquaredAlpha * (semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / (semiMinorAxis * semiMinorAxis);
-            double bb = 1 + aa / 16384 * (4096 + aa * (-768 + aa * (320 - 175 * aa)));
-            double cc2 = aa / 1024 * (256 + aa * (-128 + aa * (74 - 47 * aa)));
-            double deltaSigma = cc2 * sinSigma * (cos2SigmaM + cc2 / 4 *
+            // u² stays below that value.
+            double uSquared = cosSquaredAlpha * (semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / (semiMinorAxis * semiMinorAxis);
+            double A = 1 + uSquared / 16384 * (4096 + uSquared * (-768 + uSquared * (320 - 175 * uSquared)));
+            double B = uSquared / 1024 * (256 + uSquared * (-128 + uSquared * (74 - 47 * uSquared)));
+            double deltaSigma = B * sinSigma * (cos2SigmaM + B / 4 *
                 (cosSigma * (-1 + 2 * cos2SigmaM * cos2SigmaM) -
-                cc2 / 6 * cos2SigmaM * (-3 + 4 * sinSigma * sinSigma) * (-3 + 4 * cos2SigmaM * cos2SigmaM)));
+                B / 6 * cos2SigmaM * (-3 + 4 * sinSigma * sinSigma) * (-3 + 4 * cos2SigmaM * cos2SigmaM)));
             // The result is in metres only when the points are longitude/latitude degrees, with X
             // as longitude and Y as latitude.
-            double meters = semiMinorAxis * bb * (sigma - deltaSigma);
-
-            return meters;
+            return semiMinorAxis * A * (sigma - deltaSigma);
         }
 
         #region Extent calculations
