@@ -555,7 +555,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
             // The first byte gives the encoding. A value of 1 is little-endian and any other value
             // is treated as big-endian. Bytes are reversed only when this differs from the
             // machine's order.
-            bool isLittleEndian = wkb[0] == 1;
+            bool isLittleEndian = wkb[0] == (byte)ByteOrder.LittleEndian;
             return !(isLittleEndian == BitConverter.IsLittleEndian);
         }
 
@@ -765,7 +765,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
             // Counts are checked against the remaining bytes before any array is sized. This way a
             // corrupt count throws ArgumentException instead of causing a huge allocation or an
             // out-of-memory error.
-            long remaining = wkb.Length - (long)bytePtr;
+            long remaining = wkb.Length - bytePtr;
             if (remaining < 0 || (long)count * minItemSize > remaining)
             {
                 throw new ArgumentException("Invalid geometry.");

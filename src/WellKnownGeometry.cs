@@ -14,9 +14,9 @@ namespace LANNOLOR.Solutions.GISManager.Common
         /// </summary>
         public virtual GeometryType Type
         {
-            // The base reports type 0, length 0 and empty bytes; each subclass overrides these.
-            // AppendTaggedString writes nothing here.
-            get { return 0; }
+            // The base reports type Unknown, length 0 and empty bytes; each subclass overrides
+            // these. AppendTaggedString writes nothing here.
+            get { return GeometryType.Unknown; }
         }
 
         /// <summary>
@@ -33,8 +33,7 @@ namespace LANNOLOR.Solutions.GISManager.Common
         /// <returns></returns>
         public virtual byte[] ToBinary()
         {
-            byte[] result = new byte[0];
-            return result;
+            return new byte[0];
         }
 
         public override string ToString()
